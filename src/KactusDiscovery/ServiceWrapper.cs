@@ -5,12 +5,10 @@ namespace KactusDiscovery
     // Canal WCF hacia el servidor de aplicaciones Kactus: net.tcp://HOST:PUERTO/<contrato sin la I inicial>.
     public class ServiceWrapper<T>
     {
-        private ChannelFactory<T> factory;
-
         public ServiceWrapper(string host, string port)
         {
             string address = "net.tcp://" + host + ":" + port + "/" + typeof(T).Name.Substring(1);
-            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(address));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(address));
             Channel = factory.CreateChannel();
         }
 

@@ -47,19 +47,21 @@ namespace KSoEfepoServer
                 throw new FaultException("Sesión sin login: llame primero a ProgramLogin");
         }
 
+        // 0 con los datos recibidos de vuelta, o 1 con el error cuando el primer dato está vacío.
+        private static int Responder(object[] pDataIN, string error, out object[] pDataOUT, out string pStError)
+        {
+            bool vacio = string.IsNullOrEmpty(Convert.ToString(pDataIN[0]));
+            pDataOUT = vacio ? null : pDataIN;
+            pStError = vacio ? error : "";
+            return vacio ? 1 : 0;
+        }
+
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Llamada("ProgramLogin", (object)pDataIN);
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
-            {
-                pDataOUT = null;
-                pStError = "Usuario no informado";
-                return 1;
-            }
-            logueado = true;
-            pDataOUT = pDataIN;
-            pStError = "";
-            return 0;
+            int resultado = Responder(pDataIN, "Usuario no informado", out pDataOUT, out pStError);
+            logueado |= resultado == 0;
+            return resultado;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -151,15 +153,7 @@ namespace KSoEfepoServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Llamada("EjecutarSQL", (object)pDataIN);
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
-            {
-                pDataOUT = null;
-                pStError = "Sentencia SQL vacía";
-                return 1;
-            }
-            pDataOUT = pDataIN;
-            pStError = "";
-            return 0;
+            return Responder(pDataIN, "Sentencia SQL vacía", out pDataOUT, out pStError);
         }
     }
 }
