@@ -8,6 +8,7 @@ using KSoEfepoBD.ServiceReference;
 
 namespace KSoEfepoServer
 {
+    // Mono sends a thrown FaultException's message to the client only with IncludeExceptionDetailInFaults.
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class Servidor : IKSoEfepoWCF
     {
