@@ -38,12 +38,10 @@ namespace KSoEfepoBD.Tests
 
     public class KSoEfepoTests : IClassFixture<ServidorLocal>, IDisposable
     {
-        private readonly ServidorLocal servidor;
         private readonly KSoEfepo server = new KSoEfepo();
 
         public KSoEfepoTests(ServidorLocal servidor)
         {
-            this.servidor = servidor;
             server.Set_Appserver("localhost", servidor.Puerto);
         }
 
@@ -99,7 +97,7 @@ namespace KSoEfepoBD.Tests
         }
 
         [Fact]
-        public void LlamadasAppServer_ResponderanDesdeLoRecibido()
+        public void LlamadasAppServer_RespondenDesdeLoRecibido()
         {
             Login();
             object ownerData = "";
@@ -116,7 +114,7 @@ namespace KSoEfepoBD.Tests
         }
 
         [Fact]
-        public void LlamadasKactus_ResponderanDesdeLoRecibido()
+        public void LlamadasKactus_RespondenDesdeLoRecibido()
         {
             Login();
             object dataOut;
