@@ -77,13 +77,10 @@ namespace KSoEfepoBD
                     return DBNull.Value;
                 return vResult;
             }
-            catch (TimeoutException)
+            catch (TimeoutException toe)
             {
                 InicializaServer();
-                vResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (vResult == null)
-                    return DBNull.Value;
-                return vResult;
+                throw new COMException(toe.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -302,7 +299,7 @@ namespace KSoEfepoBD
             {
                 p_data_out = 0;
                 p_txtError = toe.Message;
-                return 0;
+                return -1;
 
             }
             catch (Exception ex)
@@ -524,18 +521,10 @@ namespace KSoEfepoBD
 
                 return vResult;
             }
-            catch (TimeoutException)
+            catch (TimeoutException toe)
             {
                 InicializaServer();
-
-                object[] dataIn = (object[])pDataIN;
-                object[] dataOUT;
-
-                int vResult = com.EjecutarSQL(dataIn, out dataOUT, out pStError);
-                pDataOUT = dataOUT;
-
-                return vResult;
-
+                throw new COMException(toe.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

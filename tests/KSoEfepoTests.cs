@@ -167,8 +167,8 @@ namespace KSoEfepoBD.Tests
         public void TrasReiniciarElServidor_ReconectaYVuelveAHacerLogin()
         {
             using (ServidorLocal servidor = new ServidorLocal())
+            using (KSoEfepo server = new KSoEfepo())
             {
-                KSoEfepo server = new KSoEfepo();
                 server.Set_Appserver("localhost", servidor.Puerto);
                 object dataOut, ownerData = "", parametros = DBNull.Value;
                 string error;
@@ -179,14 +179,22 @@ namespace KSoEfepoBD.Tests
                 servidor.Reiniciar();
                 Assert.Equal(new byte[] { 7 }, server.AS_GetRecords("Reconexion", -1, out recsOut, 0, "", ref parametros, ref ownerData));
 
+                // Mono da la conexión caída como TimeoutException: se reconecta, pero la escritura no se reenvía.
                 servidor.Reiniciar();
+                COMException ex = Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Reconexion", new byte[] { 8 }, -1, out errorCount, ref ownerData));
+                Assert.StartsWith("System.TimeoutException", ex.Message);
+                servidor.Reiniciar();
+                ex = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+                Assert.StartsWith("System.TimeoutException", ex.Message);
                 Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
 
                 Assert.NotEqual(0, server.ProgramLogin(new object[] { "", "clave" }, out dataOut, out error));
                 servidor.Reiniciar();
-                COMException ex = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+                ex = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
                 Assert.Equal("Usuario no informado", ex.Message);
-                server.Dispose();
+
+                servidor.Reiniciar();
+                Assert.NotEqual(0, server.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             }
         }
     }

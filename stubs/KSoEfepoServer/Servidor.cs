@@ -19,7 +19,7 @@ namespace KSoEfepoServer
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(Servidor));
-            host.AddServiceEndpoint(typeof(IKSoEfepoWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KSoEfepoWCF");
+            host.AddServiceEndpoint(typeof(IKSoEfepoWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KSoEfepoWCF");
             host.Open();
             return host;
         }
