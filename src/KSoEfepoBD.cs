@@ -8,7 +8,7 @@ namespace KSoEfepoBD
     [Guid("E624C283-5DB9-4CE2-8FFD-E88930C09B77")]
     public interface IKSoEfepo
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -30,8 +30,8 @@ namespace KSoEfepoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KSoEfepo()
@@ -40,18 +40,18 @@ namespace KSoEfepoBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKSoEfepoWCF>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKSoEfepoWCF>(host, port).Channel;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
