@@ -22,7 +22,7 @@ namespace KSoEfepoBD
     [ComVisible(true)]
     [Guid("56F2AB7F-78CB-4C1B-A45F-D8AEF8884B59"),
     ProgId("KSoEfepoBD.KSoEfepo"),
-    System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]
+    ClassInterface(ClassInterfaceType.AutoDual)]
     public class KSoEfepo : IKSoEfepo, Midas.IAppServer, IDisposable
     {
         ServiceReference.IKSoEfepoWCF com;
@@ -444,9 +444,7 @@ namespace KSoEfepoBD
             {
                 object[] dataIn = (object[])pDataIN;
 
-                int vResult = com.GenerarRMT(dataIn);
-
-                return vResult;
+                return com.GenerarRMT(dataIn);
             }
             catch (FaultException fault)
             {
