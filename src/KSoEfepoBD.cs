@@ -99,7 +99,7 @@ namespace KSoEfepoBD
             if (Params is DBNull)
                 Params = "";
             object[] dataPar;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 dataPar = (object[])Params;
             else
             {
@@ -291,8 +291,6 @@ namespace KSoEfepoBD
             }
             catch (CommunicationException ce)
             {
-                if (((IClientChannel)com).State != CommunicationState.Opened)
-                    throw new COMException (ce.Message);
                 throw new COMException(ce.Message);
             }
             catch (TimeoutException toe)
